@@ -1130,11 +1130,9 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 			int rc = 0;
 			int temp = 0;
 			try {
-				// The device reports the enabled flag as an int. Only zero writes false; a nonzero
-				// value leaves the caller's enabled value unchanged rather than setting it true.
+				// The device reports the enabled flag as an int: nonzero is true, zero is false.
 				rc = Internal.AdaptDevice.GetJogStatus(ref status, ref temp);
-				if( temp == 0 ) 
-					enabled = false;
+				enabled = (temp != 0);
 			} catch( Exception ex ) {
 				ExceptionHelp.GenerateException( FileName, "get JogStatus",	ex );
 			}
