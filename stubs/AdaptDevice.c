@@ -142,6 +142,25 @@ static int isTargetLiteral(const char16 *s)
 	return s[0] == ']' && s[1] == 0;
 }
 
+/* Keeps value in *setting when it lies in min..max. */
+static int setInRange(const char *call, int value, int min, int max, int *setting)
+{
+	int rc = enter(call);
+	if (rc == RC_OK && (value < min || value > max))
+		rc = fail(RC_INVALID_ARGUMENT, "%s: %d is outside %d..%d", call, value, min, max);
+	if (rc == RC_OK)
+		*setting = value;
+	return leave(rc);
+}
+
+static int get(const char *call, const int *setting, int *value)
+{
+	int rc = enter(call);
+	if (rc == RC_OK)
+		*value = *setting;
+	return leave(rc);
+}
+
 int Connect(const char16 *url, uint32_t clientID, int *client)
 {
 	pthread_mutex_lock(&lock);
@@ -173,13 +192,7 @@ int SetJogMode(int mode)
 	return leave(rc);
 }
 
-int GetJogMode(int *mode)
-{
-	int rc = enter(__func__);
-	if (rc == RC_OK)
-		*mode = jogMode;
-	return leave(rc);
-}
+int GetJogMode(int *mode) { return get(__func__, &jogMode, mode); }
 
 int SetSwitchJoystickDirections(int value)
 {
@@ -189,33 +202,11 @@ int SetSwitchJoystickDirections(int value)
 	return leave(rc);
 }
 
-int SetIncrement(int mode)
-{
-	int rc = enter(__func__);
-	if (rc == RC_OK && (mode < 0 || mode >= INCREMENTS))
-		rc = fail(RC_INVALID_ARGUMENT, "SetIncrement: %d is not an increment", mode);
-	if (rc == RC_OK)
-		increment = mode;
-	return leave(rc);
-}
+int SetIncrement(int mode) { return setInRange(__func__, mode, 0, INCREMENTS - 1, &increment); }
 
-int GetIncrement(int *mode)
-{
-	int rc = enter(__func__);
-	if (rc == RC_OK)
-		*mode = increment;
-	return leave(rc);
-}
+int GetIncrement(int *mode) { return get(__func__, &increment, mode); }
 
-int SetSpeedRatio(int value)
-{
-	int rc = enter(__func__);
-	if (rc == RC_OK && (value < 0 || value > 100))
-		rc = fail(RC_INVALID_ARGUMENT, "SetSpeedRatio: %d is outside 0..100", value);
-	if (rc == RC_OK)
-		speedRatio = value;
-	return leave(rc);
-}
+int SetSpeedRatio(int value) { return setInRange(__func__, value, 0, 100, &speedRatio); }
 
 int GetSpeedRatio(void)
 {
