@@ -155,8 +155,8 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
                 int size = 0;
                 IntPtr pCurrJogData;
                 hRes = AdaptDevice.GetAllJogData(out pCurrJogData, ref count, ref size, ref changeCount);
-                // Note that count=0 is a valid return in hRes
-                if (count == 0)
+                // Note that count=0 is a valid return when hRes succeeds; a failing call is raised below
+                if (count == 0 && hRes >= 0)
                     return null;
                 // The head of the native array is kept aside because pCurrJogData is advanced
                 // during the walk, and FreeJogDataArray must receive the original address.

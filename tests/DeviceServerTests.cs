@@ -157,6 +157,11 @@ namespace DRAVEVIO.Robotics.Dcl.Tests
 				Assert.True(server.CheckJogDataChangeCount());
 				Assert.All(server.GetAllJogData(out _), unit => Assert.Equal(JogModeBase.AxisGroup2, unit.motionMode));
 			}
+
+			var disconnected = new DeviceServer();
+			disconnected.Dispose();
+			var ex = Assert.Throws<GeneralException>(() => disconnected.GetAllJogData(out _));
+			Assert.Contains("not connected", ex.Message);
 		}
 
 		[Fact]
