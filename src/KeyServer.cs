@@ -9,6 +9,7 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 	internal class KeyServer : FPBase
 	{
 		private Boolean _continue = false;
+		private Thread _thread = null;
 
 		public KeyServer() : base()
 		{
@@ -21,8 +22,8 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 		private static extern void EndWait();
 
 		/// <summary>
-		/// Runs on the KeyEvents thread until Stop clears _continue or the native wait returns a
-		/// negative code.
+		/// Runs on the KeyEvents thread until Stop clears _continue, Start replaces the thread, or
+		/// the native wait returns a negative code.
 		/// </summary>
 		private void GetKeyEvents()
 		{
@@ -31,7 +32,7 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 				NetTrace.DebugWrite("[Dcl.KeyServer] GetKeyEvents() Started\n");
 
 				Int32 rc = 0;
-				while (_continue)
+				while (_continue && _thread == Thread.CurrentThread)
 				{
 					try
 					{
@@ -86,8 +87,9 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 					Thread thread = new Thread(threadStart);
 					thread.Name = "KeyEvents";
 					// Set before the thread starts so the loop condition is already true on its
-					// first check.
+					// first check. An older thread still in a handler sees it is replaced and ends.
 					_continue = true;
+					_thread = thread;
 					thread.Start();
 				}
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -114,6 +115,25 @@ namespace DRAVEVIO.Robotics.Dcl.Tests
 				Press(DeviceKey.Increment, DeviceKeyMode.Down);
 				Assert.True(reached.Wait(Timeout));
 				Assert.Equal(0, removedCalls);
+			}
+		}
+
+		[Fact]
+		public void AKeyThreadStoppedInAHandlerEndsWhenItsServerStartsAgain()
+		{
+			using (var server = new DeviceServer())
+			using (var entered = new ManualResetEventSlim())
+			using (var gate = new ManualResetEventSlim())
+			{
+				Thread oldThread = null;
+				server.KeyMechs += () => { oldThread = Thread.CurrentThread; entered.Set(); gate.Wait(Timeout); };
+				Press(DeviceKey.Mechs, DeviceKeyMode.Down);
+				Assert.True(entered.Wait(Timeout));
+				var keyServer = (KeyServer)typeof(DeviceServer).GetField("_keyServer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				keyServer.Stop();
+				keyServer.Start();
+				gate.Set();
+				Assert.True(oldThread.Join(Timeout));
 			}
 		}
 
