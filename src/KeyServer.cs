@@ -61,6 +61,8 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 
 						NetTrace.Write("[Dcl.KeyServer] GetKeyEvents() Exception: {0}\n", e.Message);
 						DclConsole.WriteLine("[Dcl.KeyServer] GetKeyEvents() Exception: {0}", e.Message);
+						// Pause before the next wait, so a call that keeps failing does not spin.
+						Thread.Sleep(1000);
 					}
 				}
 
