@@ -1211,7 +1211,7 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 			set {
 				int rc = 0;
 				try {
-					if( (rc=Internal.AdaptDevice.SetJogDataChangeCount( (int)value ))<0 )
+					if( (rc=Internal.AdaptDevice.SetJogDataChangeCount( value ))<0 )
 						DclConsole.WriteLine( "[Dcl.DeviceServer] SetJogDataChangeCount FAILED (error code: {0:X})", rc );
 				} catch( Exception ex ) {
 					ExceptionHelp.GenerateException( this, "set JogDataChangeCount", ex );
@@ -1310,7 +1310,7 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 					// Subscribers are called on the thread that set the value, each in its own try
 					// block. They are notified even when SetIncrement returned an error code, and
 					// that error is raised only after they have all run.
-					if(((null) != _incrementalModeTypeChangeHandler))
+					if( _incrementalModeTypeChangeHandler != null )
                     {
 						// different thread!
 			            Delegate[] delegates = _incrementalModeTypeChangeHandler.GetInvocationList();
