@@ -129,7 +129,7 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
             // reported, and a second failure must not hide the first.
             try
             {
-                IntPtr refName = new IntPtr(0);
+                IntPtr refName = IntPtr.Zero;
                 if (GetLastErrorInfoGeneral(ref refName) >= 0)
                 {
                     // The native string is copied into a managed string before FreeString releases
