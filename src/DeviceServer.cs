@@ -78,7 +78,6 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 			_noOfInstances = 0;
 			_keyServer = null;
 			_incrementalModeTypeChangeHandler = null;
-			_lockObj = null;
 			#endregion
 			// Lock object for the shared connection count and client handle. It is created once in
 			// the static constructor, so every instance locks on the same object.
